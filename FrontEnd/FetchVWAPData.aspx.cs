@@ -112,7 +112,7 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
                             }
                         }
 
-                        strRes = FT.FECommonMethod.ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                        strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
                         System.Web.UI.Page objPage = this.Page;
                         objPage.Response.ContentType = "text/plain";
                         objPage.Response.Write(strRes);

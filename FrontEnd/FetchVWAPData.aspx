@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Src="FetchVWAPData.aspx.cs" Inherits="FrontEnd_FetchVWAPData" %>
