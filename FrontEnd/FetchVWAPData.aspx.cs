@@ -54,14 +54,14 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
             {
                 try
                 {
-                    if(Request.QueryString["DBIP"] != null)
-                        DBIP = Request.QueryString["DBIP"].Trim();
-                    if(Request.QueryString["DBName"] != null)
-                        DBName = Request.QueryString["DBName"].Trim();
-                    if(Request.QueryString["DBUID"] != null)
-                        DBUID = Request.QueryString["DBUID"].Trim();
-                    if(Request.QueryString["DBPWD"] != null)
-                        DBPWD = Request.QueryString["DBPWD"].Trim();
+                    if(System.Configuration.ConfigurationManager.AppSettings["DBIP"] != null)
+                        DBIP = System.Configuration.ConfigurationManager.AppSettings["DBIP"].Trim();
+                    if(System.Configuration.ConfigurationManager.AppSettings["DBName"] != null)
+                        DBName = System.Configuration.ConfigurationManager.AppSettings["DBName"].Trim();
+                    if(System.Configuration.ConfigurationManager.AppSettings["DBUID"] != null)
+                        DBUID = System.Configuration.ConfigurationManager.AppSettings["DBUID"].Trim();
+                    if(System.Configuration.ConfigurationManager.AppSettings["DBPWD"] != null)
+                        DBPWD = System.Configuration.ConfigurationManager.AppSettings["DBPWD"].Trim();
                     if(Request.QueryString["nMarketSegmentId"] != null)
                         nMarketSegmentId = Request.QueryString["nMarketSegmentId"].Trim();
                     if(Request.QueryString["nToken"] != null)
@@ -126,6 +126,8 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
                 catch (Exception ex)
                 {
                     FT.LogWriter.WriteLog("FetchVWAPData.aspx", "Page_Load", ex.ToString(), "FE");
+                    Response.StatusCode = 500;
+                    return false;
                 }
             }
             return true;

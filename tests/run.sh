@@ -5,7 +5,6 @@ site=$(cd "$(dirname "$0")/.." && pwd)
 server=$!
 trap 'kill $server; wait' EXIT
 page=http://127.0.0.1:8080/FrontEnd/FetchVWAPData.aspx
-db="DBIP=127.0.0.1&DBName=vwap&DBUID=vwap&DBPWD=vwap"
 for i in $(seq 120); do curl -sf "$page?param=1" > /dev/null && break; sleep 1; done
 mariadb --no-defaults --socket="$site/db/mysqld.sock" vwap <<'SQL'
 DELETE FROM VWAPData WHERE nMarketSegmentId IN (901, 902);
@@ -17,13 +16,13 @@ check() { # name, expected, actual
     if [ "$2" = "$3" ]; then passed=$((passed + 1)); else failed=$((failed + 1)); echo "FAIL $1: expected '$2', got '$3'"; fi
 }
 check "matching rows, text/plain" "300~12.00~3~|400~13.75~4~ text/plain" \
-    "$(curl -s -w ' %{content_type}' "$page?$db&nMarketSegmentId=901&nToken=7&nDBPosition=1&nTimeInSec=150")"
+    "$(curl -s -w ' %{content_type}' "$page?nMarketSegmentId=901&nToken=7&nDBPosition=1&nTimeInSec=150")"
 check "colsep and rowsep" "300,12.00,3,;400,13.75,4," \
-    "$(curl -s "$page?$db&nMarketSegmentId=901&nToken=7&nDBPosition=0&nTimeInSec=250&colsep=,&rowsep=;")"
-check "token with no rows" "" "$(curl -s "$page?$db&nMarketSegmentId=901&nToken=9&nDBPosition=0&nTimeInSec=0")"
+    "$(curl -s "$page?nMarketSegmentId=901&nToken=7&nDBPosition=0&nTimeInSec=250&colsep=,&rowsep=;")"
+check "token with no rows" "" "$(curl -s "$page?nMarketSegmentId=901&nToken=9&nDBPosition=0&nTimeInSec=0")"
 logged=$(grep -cs "Page_Load System.FormatException" "$site/App_Data/FE.log")
-check "empty nToken" "" "$(curl -s "$page?$db&nMarketSegmentId=901&nToken=&nDBPosition=0&nTimeInSec=0")"
+check "empty nToken" "" "$(curl -s "$page?nMarketSegmentId=901&nToken=&nDBPosition=0&nTimeInSec=0")"
 check "empty nToken logged" "$((logged + 1))" "$(grep -cs "Page_Load System.FormatException" "$site/App_Data/FE.log")"
-check "param field" "" "$(curl -s "$page?$db&nMarketSegmentId=901&nToken=7&nDBPosition=0&nTimeInSec=0&param=1")"
+check "param field" "" "$(curl -s "$page?nMarketSegmentId=901&nToken=7&nDBPosition=0&nTimeInSec=0&param=1")"
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]
