@@ -81,7 +81,7 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
                     {
                         for (int i = 0; i < allColumns.Length;i++ )
                         {
-                            dtNew.Columns.Add(allColumns[i].Trim().ToString());
+                            dtNew.Columns.Add(allColumns[i].Trim());
                         }
                     }
      
@@ -108,11 +108,11 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
 
                             for (int j = 0; j < allColumns.Length; j++)
                             {
-                                dtNew.Rows[i][allColumns[j].Trim().ToString()] = ds.Tables[0].Rows[i][allColumns[j].Trim().ToString()];
+                                dtNew.Rows[i][allColumns[j].Trim()] = ds.Tables[0].Rows[i][allColumns[j].Trim()];
                             }
                         }
 
-                        strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                        strRes = ProcessDataTable(dtNew, colsep, rowsep);
                         System.Web.UI.Page objPage = this.Page;
                         objPage.Response.ContentType = "text/plain";
                         objPage.Response.Write(strRes);
