@@ -85,8 +85,6 @@ public class FrontEnd_FetchVWAPData : FT.BasePageUI, System.Web.SessionState.IRe
                         }
                     }
      
-                    System.Collections.Generic.Dictionary<string, string> databaseServers = new System.Collections.Generic.Dictionary<string, string>();
-
                     string SqlConString = string.Empty;
 
                     System.Data.SqlClient.SqlConnectionStringBuilder conBuilder = new System.Data.SqlClient.SqlConnectionStringBuilder();
